@@ -121,7 +121,7 @@ namespace polymorphic
             }
 
             // Handles conditional node traversal
-            if (currentData.choices[target].type == CYOA_ChoiceType.Normal)
+            if (currentData.choices[target].type == CYOA_Choice.LinkType.Single)
             {
                 FollowLink(currentData.choices[target].linkA);
             }

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Sirenix.Serialization;
 
 
 namespace polymorphic
@@ -16,8 +15,8 @@ namespace polymorphic
     {
 
         /// <summary>
-        /// entries drives registration in OnEnable/OnDisable, but OnEventRaised looks events up in
-        /// listenList, so an event must be in both to run.
+        /// entries drives registration in OnEnable/OnDisable; OnEnable also puts each entry in
+        /// listenList, where OnEventRaised looks events up.
         /// </summary>
         [SerializeField, ListDrawerSettings(HideAddButton = true, HideRemoveButton = true)]
         private List<EventListenerEntry> entries = new List<EventListenerEntry>();
@@ -67,6 +66,7 @@ namespace polymorphic
                 {
                     // Register events and receivers
                     item.listenEvent.RegisterListener(this);
+                    listenList[item.listenEvent] = item;
                 }
                 else
                 {
@@ -105,13 +105,37 @@ namespace polymorphic
             }
         }
 
+        /// <summary>
+        /// Stores the names of the events still listened to, joined by ";", under saveID.
+        /// </summary>
         void Save()
         {
-
+            var names = new List<string>();
+            foreach (var g in listenList.Keys)
+            {
+                names.Add(g.name);
+            }
+            PlayerPrefs.SetString(saveID, string.Join(";", names));
         }
 
+        /// <summary>
+        /// Stops listening to the events that were no longer listened to when the game was saved.
+        /// </summary>
         void Load()
         {
+            if (!PlayerPrefs.HasKey(saveID))
+            {
+                return;
+            }
+
+            var saved = new List<string>(PlayerPrefs.GetString(saveID).Split(';'));
+            foreach (var g in new List<GameEvent>(listenList.Keys))
+            {
+                if (!saved.Contains(g.name))
+                {
+                    RemoveEventFromListener(g);
+                }
+            }
         }
 
         public void OnEventRaised(GameEvent g, ObjectDataSO source, EventOptions options)
@@ -171,12 +195,12 @@ namespace polymorphic
         }
 
         /// <summary>
-        /// On and Off override every check; any other state goes through the source filter, then
-        /// the count condition.
+        /// Active and Off override every check; any other state goes through the source filter,
+        /// then the count condition.
         /// </summary>
         bool CanExecute(EventListenerEntry entry, ObjectDataSO source, EventOptions options)
         {
-            if (entry.state == EventListenerEntryState.On)
+            if (entry.state == EventListenerEntryState.Active)
             {
                 return true;
             }
@@ -316,7 +340,7 @@ namespace polymorphic
         [TextArea, SerializeField]
         string note;
 
-        public EventReceiver receiver;
+        public EventReceiver receiver = new EventReceiver();
 
         private string Title
         {

@@ -15,22 +15,49 @@ namespace polymorphic
         public void Initialize()
         {
             GameManager.Main.Level.OnLoadFromMenuStart += ResetList;
+            GameManager.Main.Saver.OnSaveGame += Save;
+            GameManager.Main.Level.OnLoadGame += Load;
         }
 
         private void OnDisable()
         {
             GameManager.Main.Level.OnLoadFromMenuStart -= ResetList;
+            GameManager.Main.Saver.OnSaveGame -= Save;
+            GameManager.Main.Level.OnLoadGame -= Load;
         }
 
-
+        /// <summary>
+        /// Counts are stored by event name, as "name=count" pairs joined by ";".
+        /// </summary>
         private void Save()
         {
-
+            var counts = new List<string>();
+            foreach (var kvp in trackedEventDatabase)
+            {
+                counts.Add(kvp.Key.name + "=" + kvp.Value);
+            }
+            PlayerPrefs.SetString("EventCounts", string.Join(";", counts));
         }
 
+        /// <summary>
+        /// Restores the stored count of every loaded event whose name was saved.
+        /// </summary>
         private void Load()
         {
+            var counts = new Dictionary<string, int>();
+            foreach (var pair in PlayerPrefs.GetString("EventCounts").Split(';', System.StringSplitOptions.RemoveEmptyEntries))
+            {
+                int split = pair.LastIndexOf('=');
+                counts[pair.Substring(0, split)] = int.Parse(pair.Substring(split + 1));
+            }
 
+            foreach (var gameEvent in Resources.FindObjectsOfTypeAll<GameEvent>())
+            {
+                if (counts.ContainsKey(gameEvent.name))
+                {
+                    trackedEventDatabase[gameEvent] = counts[gameEvent.name];
+                }
+            }
         }
 
         private void ResetList()

@@ -4,7 +4,6 @@ using InControl;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.Audio;
-using UnityEngine.Rendering;
 using UnityEngine.SceneManagement;
 
 namespace polymorphic
@@ -54,6 +53,8 @@ namespace polymorphic
 
         public static GameManager Main;
 
+        public enum MainMenuCommand { NewGame, Continue, LoadGame }
+
         //audio
         [SerializeField] float audioMixTransitionTime = 1f;
         [SerializeField] AudioMixerSnapshot menuAudioMix;
@@ -99,6 +100,7 @@ namespace polymorphic
             // Subsystems are initialised before the Save and Load handlers are attached to their
             // events.
             Settings.Initialize();
+            Settings.Load();
             Level.Initialize();
             EventTracker.Initialize();
             Saver.Initialize();
@@ -184,12 +186,17 @@ namespace polymorphic
 
         protected virtual void Save()
         {
-
+            PlayerPrefs.SetInt("PlayerCount", playerCount);
+            PlayerPrefs.SetInt("LocalPlayerID", localPlayerID);
+            PlayerPrefs.SetInt("CurrentLevelID", currentLevelID);
         }
 
         protected virtual void Load()
         {
-
+            playerCount = PlayerPrefs.GetInt("PlayerCount", defaultPlayerCount);
+            localPlayerID = PlayerPrefs.GetInt("LocalPlayerID", defaultLocalPlayerID);
+            currentLevelID = PlayerPrefs.GetInt("CurrentLevelID", defaultCurrentLevelID);
+            OnGameConfigurationChanged?.Invoke();
         }
 
         #region Player info

@@ -48,7 +48,7 @@ namespace polymorphic
 
         void Save()
         {
-
+            PlayerPrefs.SetString("SavedLevel", ActiveLevel.Alias);
         }
         #endregion
 
@@ -177,8 +177,14 @@ namespace polymorphic
             StartCoroutine(LoadSceneSetCoroutine);
         }
 
+        /// <summary>
+        /// Loads the saved level from levels; with no save, LoadScenes logs that there is no set.
+        /// </summary>
         public void StartLoadFromSave()
         {
+            LevelDataObject savedLevel = levels.Find(level => level.Alias == PlayerPrefs.GetString("SavedLevel"));
+            LoadSceneSetCoroutine = LoadScenes(savedLevel, LoadType.SavedGame);
+            StartCoroutine(LoadSceneSetCoroutine);
         }
 
         public void StartLoadSceneSet(LevelDataObject sceneSet)
@@ -264,9 +270,9 @@ namespace polymorphic
                 SceneManager.SetActiveScene(SceneManager.GetSceneByName(activeLevel.ActiveScene));
             }
 
-            if (loadType == LoadType.NewGame)
+            if (loadType == LoadType.SavedGame)
             {
-                LoadComplete(loadType);
+                StartCoroutine(LoadObjects(loadType));
             }
             else
             {

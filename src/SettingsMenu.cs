@@ -27,6 +27,7 @@ namespace polymorphic
         [SerializeField] UIElement qualitySelect;
         [SerializeField] UIElement invertLook;
         [SerializeField] UIElement southpaw;
+        [SerializeField] UIElement inputDeviceSelect;
 
         // settings menu binding events
         public static UnityEvent bindingCanceled = new UnityEvent();
@@ -145,6 +146,7 @@ namespace polymorphic
         {
             Debug.Log(elementValue.intValue);
             GameManager.Main.Settings.SetInputDevice(elementValue.intValue);
+            inputDeviceSelect.SetValueText(GameManager.Main.Settings.InputDeviceClass);
         }
 
         /// <summary>
@@ -199,18 +201,19 @@ namespace polymorphic
                     if (IsElementMatchAction(element, elementPrefix, action))
                     {
                         // put source type on actions with corresponding device class
+                        BindingSource found = null;
                         foreach (BindingSource bs in action.Bindings)
                         {
                             // typecheck the source type (devic)
                             if (deviceClasses.Contains(bs.DeviceClass))
                             {
-                                SetupElement(element, action, bs, deviceClasses);
+                                found = bs;
                                 break;
                             }
                         }
 
-                        // setup elements that don't have a device
-                        SetupElement(element, action, null, deviceClasses);
+                        // elements with no binding of their device classes are set up with none
+                        SetupElement(element, action, found, deviceClasses);
                     }
                 }
             }
@@ -231,7 +234,7 @@ namespace polymorphic
             SetElementValueText(element, source);
         }
 
-        private void SetElementValueText(UIElement element, BindingSource source)
+        public void SetElementValueText(UIElement element, BindingSource source)
         {
             // Mouse controls get a "Mouse " prefix; a null source or any other source type shows
             // empty text.

@@ -1,0 +1,81 @@
+// Stand-in for TextMeshPro (namespace TMPro): a text component whose textInfo (words and lines)
+// is computed from its text with the rich-text tags left out.
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+
+namespace TMPro
+{
+    public enum TextAlignmentOptions
+    {
+        TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight
+    }
+
+    public class TMP_FontAsset : ScriptableObject
+    {
+    }
+
+    public class TMP_SpriteAsset : ScriptableObject
+    {
+    }
+
+    public struct TMP_LineInfo
+    {
+        public int wordCount;
+    }
+
+    public struct TMP_WordInfo
+    {
+        public TMP_Text textComponent;
+    }
+
+    public class TMP_TextInfo
+    {
+        public int wordCount;
+        public TMP_LineInfo[] lineInfo;
+        public TMP_WordInfo[] wordInfo;
+    }
+
+    public class TMP_Text : UnityEngine.UI.Graphic
+    {
+        string content = "";
+
+        public TMP_FontAsset font;
+        public float fontSize = 36;
+        public TextAlignmentOptions alignment = TextAlignmentOptions.Left;
+        public TMP_SpriteAsset spriteAsset;
+
+        public string text
+        {
+            get => content;
+            set => content = value ?? "";
+        }
+
+        public float alpha
+        {
+            get => color.a;
+            set => color.a = value;
+        }
+
+        public void SetText(string sourceText) => text = sourceText;
+
+        public TMP_TextInfo textInfo
+        {
+            get
+            {
+                var lines = Regex.Replace(content, "<[^>]*>", "").Split('\n')
+                    .Select(l => l.Split(' ', System.StringSplitOptions.RemoveEmptyEntries).Length).ToArray();
+                return new TMP_TextInfo
+                {
+                    wordCount = lines.Sum(),
+                    lineInfo = lines.Select(count => new TMP_LineInfo { wordCount = count }).ToArray(),
+                    wordInfo = Enumerable.Repeat(new TMP_WordInfo { textComponent = this }, lines.Sum()).ToArray(),
+                };
+            }
+        }
+    }
+
+    public class TextMeshProUGUI : TMP_Text
+    {
+    }
+}
