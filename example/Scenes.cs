@@ -46,7 +46,7 @@ namespace Example
         }
 
         #region Core
-        static void BuildCore()
+        public static void BuildCore()
         {
             var managers = Obj("GameManager");
             var settings = Add<GameSettings>(managers, ("mixer", Assets.Mixer), ("mouseSensRange", new Vector2(1, 10)),
