@@ -53,6 +53,7 @@ namespace polymorphic
 
         private IEnumerator FadeScreen(float speed)
         {
+            isFading = true;
             float rate = 1/speed;
             float progress = 0;
 
@@ -74,6 +75,7 @@ namespace polymorphic
 
             // The canvas is turned off once fully clear so it costs nothing while invisible.
             if(end == 0) { canvas.enabled = false; }
+            isFading = false;
         }
         #endregion
     }
