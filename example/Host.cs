@@ -78,7 +78,7 @@ namespace Example
         {
             if (Enum.TryParse<Key>(name, out var key) && key != Key.None)
                 Input.SetKey(Enum.Parse<KeyCode>(key.ToString()), down);
-            else if (Enum.TryParse<Mouse>(name, out var button) && button >= Mouse.LeftButton && button <= Mouse.MiddleButton)
+            else if (Enum.TryParse<Mouse>(name, out var button) && button >= Mouse.LeftButton && button <= Mouse.RightButton)
                 Input.SetMouseButton(button - Mouse.LeftButton, down);
             else if (Enum.TryParse<InputControlType>(name, out var control) && InputManager.Devices.Count > 0)
                 InputManager.Devices.Last().SetControl(control, down);

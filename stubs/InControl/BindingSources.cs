@@ -79,7 +79,7 @@ namespace InControl
         {
             style = InputDeviceStyle.Unknown;
             int button = Control - Mouse.LeftButton;
-            return button >= 0 && button < 3 && Input.GetMouseButton(button);
+            return button >= 0 && button < 2 && Input.GetMouseButton(button);
         }
     }
 

@@ -15,7 +15,7 @@ namespace InControl
 
     public enum Mouse
     {
-        None, LeftButton, RightButton, MiddleButton, NegativeX, PositiveX, NegativeY, PositiveY,
+        None, LeftButton, RightButton, NegativeX, PositiveX, NegativeY, PositiveY,
     }
 
     public enum InputControlType
@@ -26,7 +26,7 @@ namespace InControl
         DPadUp, DPadDown, DPadLeft, DPadRight,
         LeftTrigger, RightTrigger, LeftBumper, RightBumper,
         Action1, Action2, Action3, Action4,
-        Back, Start, Select, System, Options, Menu, Share, Home, View, Create, Command, LeftCommand, RightCommand,
+        System, Options, Create, Command, LeftCommand, RightCommand,
     }
 
     public enum InputDeviceClass
@@ -36,13 +36,12 @@ namespace InControl
 
     public enum InputDeviceStyle
     {
-        Unknown, Xbox360, XboxOne, XboxSeriesX, PlayStation2, PlayStation3, PlayStation4, PlayStation5,
-        PlayStationVita, PlayStationMove, NintendoSwitch,
+        Unknown, Xbox360, XboxOne, XboxSeriesX, PlayStation3, PlayStation4, PlayStation5, PlayStationVita, PlayStationMove,
     }
 
     public enum BindingSourceType
     {
-        None, DeviceBindingSource, KeyBindingSource, MouseBindingSource, UnknownDeviceBindingSource,
+        None, DeviceBindingSource, KeyBindingSource, MouseBindingSource,
     }
 
     public enum BindingSourceRejectionType

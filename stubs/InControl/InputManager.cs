@@ -72,7 +72,7 @@ namespace InControl
             if (options.IncludeKeys)
                 foreach (var key in Enum.GetValues<Key>().Skip(1)) yield return new KeyBindingSource(key);
             if (options.IncludeMouseButtons)
-                foreach (var button in new[] { Mouse.LeftButton, Mouse.RightButton, Mouse.MiddleButton }) yield return new MouseBindingSource(button);
+                foreach (var button in new[] { Mouse.LeftButton, Mouse.RightButton }) yield return new MouseBindingSource(button);
             if (options.IncludeControllers && devices.Any(d => options.IncludeUnknownControllers || d.DeviceStyle != InputDeviceStyle.Unknown))
                 foreach (var control in Enum.GetValues<InputControlType>().Skip(1)) yield return new DeviceBindingSource(control);
         }

@@ -45,9 +45,9 @@ namespace InControl
         public string Name { get; }
         public PlayerActionSet Owner { get; }
         public ReadOnlyCollection<BindingSource> Bindings => bindings.AsReadOnly();
-        public bool IsPressed { get; private set; }
+        bool isPressed;
+
         public bool WasPressed { get; private set; }
-        public float Value => IsPressed ? 1f : 0f;
         public bool IsListeningForBinding => Owner.listening == this;
 
         public event Action OnBindingsChanged;
@@ -94,8 +94,8 @@ namespace InControl
                     pressedBy = b;
                     break;
                 }
-            WasPressed = pressedBy != null && !IsPressed;
-            IsPressed = pressedBy != null;
+            WasPressed = pressedBy != null && !isPressed;
+            isPressed = pressedBy != null;
             return WasPressed ? pressedBy : null;
         }
 
@@ -113,30 +113,14 @@ namespace InControl
         }
     }
 
+    /// <summary>An axis made of a negative and a positive action; nothing reads its value.</summary>
     public class PlayerOneAxisAction
     {
-        readonly PlayerAction negative, positive;
-
-        internal PlayerOneAxisAction(PlayerAction negative, PlayerAction positive)
-        {
-            this.negative = negative;
-            this.positive = positive;
-        }
-
-        public float Value => positive.Value - negative.Value;
     }
 
+    /// <summary>Two axes made of four actions; nothing reads their value.</summary>
     public class PlayerTwoAxisAction
     {
-        readonly PlayerOneAxisAction x, y;
-
-        internal PlayerTwoAxisAction(PlayerAction negativeX, PlayerAction positiveX, PlayerAction negativeY, PlayerAction positiveY)
-        {
-            x = new PlayerOneAxisAction(negativeX, positiveX);
-            y = new PlayerOneAxisAction(negativeY, positiveY);
-        }
-
-        public UnityEngine.Vector2 Value => new UnityEngine.Vector2(x.Value, y.Value);
     }
 
     /// <summary>Every set stays attached to the InputManager, which updates it each frame.</summary>
@@ -152,19 +136,19 @@ namespace InControl
 
         public BindingListenOptions ListenOptions { get; set; } = new BindingListenOptions();
         public ReadOnlyCollection<PlayerAction> Actions => actions.AsReadOnly();
+        InputDeviceStyle lastDeviceStyle;
+
         public BindingSourceType LastInputType { get; private set; }
-        public InputDeviceStyle LastDeviceStyle { get; private set; }
 
         public event Action<BindingSourceType> OnLastInputTypeChanged;
         public event Action<BindingSourceType, InputDeviceStyle> OnLastInputDeviceChanged;
 
         protected PlayerAction CreatePlayerAction(string name) => new PlayerAction(name, this);
 
-        protected PlayerOneAxisAction CreateOneAxisPlayerAction(PlayerAction negative, PlayerAction positive) =>
-            new PlayerOneAxisAction(negative, positive);
+        protected PlayerOneAxisAction CreateOneAxisPlayerAction(PlayerAction negative, PlayerAction positive) => new PlayerOneAxisAction();
 
         protected PlayerTwoAxisAction CreateTwoAxisPlayerAction(PlayerAction negativeX, PlayerAction positiveX, PlayerAction negativeY, PlayerAction positiveY) =>
-            new PlayerTwoAxisAction(negativeX, positiveX, negativeY, positiveY);
+            new PlayerTwoAxisAction();
 
         public string Save() =>
             JsonSerializer.Serialize(actions.ToDictionary(a => a.Name, a => a.Bindings.Select(b => b.Saved).ToArray()));
@@ -190,12 +174,12 @@ namespace InControl
                 var source = action.Update();
                 if (source == null) continue;
                 source.IsPressed(out var style);
-                if (source.BindingSourceType == LastInputType && style == LastDeviceStyle) continue;
+                if (source.BindingSourceType == LastInputType && style == lastDeviceStyle) continue;
                 bool typeChanged = source.BindingSourceType != LastInputType;
                 LastInputType = source.BindingSourceType;
-                LastDeviceStyle = style;
+                lastDeviceStyle = style;
                 if (typeChanged) OnLastInputTypeChanged?.Invoke(LastInputType);
-                OnLastInputDeviceChanged?.Invoke(LastInputType, LastDeviceStyle);
+                OnLastInputDeviceChanged?.Invoke(LastInputType, lastDeviceStyle);
             }
         }
 

@@ -21,7 +21,6 @@ namespace TMPro
 
     public struct TMP_LineInfo
     {
-        public int wordCount;
     }
 
     public struct TMP_WordInfo
@@ -68,7 +67,7 @@ namespace TMPro
                 return new TMP_TextInfo
                 {
                     wordCount = lines.Sum(),
-                    lineInfo = lines.Select(count => new TMP_LineInfo { wordCount = count }).ToArray(),
+                    lineInfo = new TMP_LineInfo[lines.Length],
                     wordInfo = Enumerable.Repeat(new TMP_WordInfo { textComponent = this }, lines.Sum()).ToArray(),
                 };
             }

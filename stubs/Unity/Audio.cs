@@ -24,7 +24,6 @@ namespace UnityEngine
 
         public void Play() => Start(clip);
         public void PlayOneShot(AudioClip oneShot) => Start(oneShot);
-        public void Stop() => playing = null;
 
         void Start(AudioClip audio)
         {

@@ -9,13 +9,11 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
 
         internal override string GetName() => gameObject != null ? gameObject.name : base.GetName();
         internal override void SetName(string value) => gameObject.name = value;
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(System.Type type) => gameObject.GetComponent(type);
         public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
@@ -34,17 +32,12 @@ namespace UnityEngine
         Transform parentTransform;
 
         public Vector3 localScale = Vector3.one;
-        public Vector3 position;
-        public Quaternion rotation = Quaternion.identity;
 
         public Transform parent
         {
             get => parentTransform;
             set => SetParent(value);
         }
-
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)
         {
@@ -57,17 +50,6 @@ namespace UnityEngine
                 gameObject.sceneData = newParent.gameObject.sceneData;
             }
             else gameObject.sceneData?.roots.Add(gameObject);
-        }
-
-        /// <summary>A child by name, or by a path "A/B" below this transform.</summary>
-        public Transform Find(string path)
-        {
-            var t = this;
-            foreach (var part in path.Split('/'))
-            {
-                t = t?.children.FirstOrDefault(c => c.gameObject.name == part);
-            }
-            return t;
         }
 
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();

@@ -40,8 +40,6 @@ namespace UnityEngine.Events
             persistentCalls.Add((target, method, arguments.Length > 0 ? arguments : null));
         }
 
-        public void RemoveAllListeners() => listeners.Clear();
-
         protected void Call(object[] eventArguments)
         {
             foreach (var (target, method, arguments) in persistentCalls.ToList())

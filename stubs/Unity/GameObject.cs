@@ -28,8 +28,6 @@ namespace UnityEngine
                 AddComponent(type);
         }
 
-        public GameObject gameObject => this;
-        public Scene scene => new Scene(sceneData);
         public bool activeSelf => active;
         public bool activeInHierarchy => active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
@@ -79,10 +77,8 @@ namespace UnityEngine
         }
 
         /// <summary>Depth first; like Unity, only active objects unless includeInactive.</summary>
-        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
-            SelfAndDescendants().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).ToArray();
+        public T GetComponentInChildren<T>(bool includeInactive = false) =>
+            SelfAndDescendants().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).FirstOrDefault();
 
         /// <summary>An active object by name, or by a path "A/B/C" from a root object.</summary>
         public static GameObject Find(string name)

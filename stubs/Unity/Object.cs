@@ -20,8 +20,6 @@ namespace UnityEngine
         internal virtual string GetName() => objectName ?? "";
         internal virtual void SetName(string value) => objectName = value;
 
-        public int GetInstanceID() => RuntimeHelpers.GetHashCode(this);
-
         public static implicit operator bool(Object o) => o is not null && !o.destroyed;
 
         public static bool operator ==(Object a, Object b)

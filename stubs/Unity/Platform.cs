@@ -81,7 +81,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value) => Values[key] = value;
         public static void SetFloat(string key, float value) => Values[key] = value;
         public static void SetString(string key, string value) => Values[key] = value;
-        public static void DeleteKey(string key) => Values.Remove(key);
 
         public static void Save()
         {
@@ -108,8 +107,6 @@ namespace UnityEngine
     public struct Resolution
     {
         public int width, height, refreshRate;
-
-        public override string ToString() => $"{width} x {height} @ {refreshRate}Hz";
     }
 
     public enum FullScreenMode

@@ -8,12 +8,8 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        public int width, height;
-
         public Texture2D(int width, int height)
         {
-            this.width = width;
-            this.height = height;
         }
 
         /// <summary>Nothing is rendered, so the pixels read stay blank.</summary>
@@ -52,6 +48,5 @@ namespace UnityEngine
     {
         public float alpha = 1f;
         public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 }
