@@ -107,7 +107,7 @@ namespace Example
             Hall = Node("Hall", "<line1>A long hall ends at a gate to the garden.");
             Lost = Node("Lost", "<line1>You search the hall, but you can't tell which way the garden lies.");
             Garden = Node("Garden", "<line1>You remember the garden from the window and walk straight to it.\n<line2>The story ends here.");
-            Room.choices = new[] { Choice("Open the door", Hall), Choice("Look out of the window", Window, SawGarden), Choice("Exit", Room) };
+            Room.choices = new[] { Choice("Open the door", Hall), Choice("Look out of the window", Window, SawGarden) };
             Window.autoAdvance = 2f;
             Window.choices = new[] { Choice("", Room) };
             Hall.choices = new[]

@@ -39,7 +39,8 @@ namespace Tests
             Assert.Equal(0, Choice(3));
             host.Do("wait 2");
             Assert.Contains("Look out of the window", host.Screen());
-            Assert.Equal(1, Choice(3));
+            Assert.Equal(1, Choice(2));
+            Assert.Equal(0, Choice(3));
         }
 
         [Fact]
