@@ -77,7 +77,7 @@ namespace Example
         static bool Press(string name, bool down)
         {
             if (Enum.TryParse<Key>(name, out var key) && key != Key.None)
-                Input.SetKey(Enum.Parse<KeyCode>(key.ToString()), down);
+                Input.SetKey(key.ToString(), down);
             else if (Enum.TryParse<Mouse>(name, out var button) && button >= Mouse.LeftButton && button <= Mouse.RightButton)
                 Input.SetMouseButton(button - Mouse.LeftButton, down);
             else if (Enum.TryParse<InputControlType>(name, out var control) && InputManager.Devices.Count > 0)

@@ -12,9 +12,9 @@ namespace Tests
         {
             host.Do("Escape");
             host.Do("DownArrow");
-            Input.SetKey(KeyCode.Return, true);
+            Input.SetKey("Return", true);
             Engine.Step(Host.FrameTime);
-            Input.SetKey(KeyCode.Return, false);
+            Input.SetKey("Return", false);
         }
 
         [Fact]

@@ -86,9 +86,9 @@ namespace Tests
         {
             var host = Game.Boot("Core", "Story");
             var prompt = GameObject.Find("QuitPrompt").GetComponent<CanvasGroup>();
-            Input.SetKey(KeyCode.Escape, true);
+            Input.SetKey("Escape", true);
             Engine.Run(0.5f);
-            Input.SetKey(KeyCode.Escape, false);
+            Input.SetKey("Escape", false);
             Assert.Equal(1, prompt.alpha);
             host.Do("wait 1");
             Assert.False(Application.hasQuit);

@@ -55,7 +55,7 @@ namespace InControl
         internal override bool IsPressed(out InputDeviceStyle style)
         {
             style = InputDeviceStyle.Unknown;
-            return Enum.TryParse<KeyCode>(Control.ToString(), out var code) && Input.GetKey(code);
+            return Input.GetKey(Control.ToString());
         }
     }
 

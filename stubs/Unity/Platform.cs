@@ -173,19 +173,21 @@ namespace UnityEngine
         public static bool visible { get; set; } = true;
     }
 
-    /// <summary>Host side: SetKey and SetMouseButton hold the state that GetKey and GetMouseButton read.</summary>
+    /// <summary>Host side: SetKey and SetMouseButton hold the state that GetKey and GetMouseButton
+    /// read. Keys are named as InControl names them.</summary>
     public static class Input
     {
-        static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
-        static readonly bool[] mouseButtons = new bool[3];
+        static readonly HashSet<string> keys = new HashSet<string>();
+        static readonly bool[] mouseButtons = new bool[2];
 
-        public static bool GetKey(KeyCode key) => keys.Contains(key);
+        public static bool GetKey(KeyCode key) => GetKey(key.ToString());
+        public static bool GetKey(string name) => keys.Contains(name);
         public static bool GetMouseButton(int button) => mouseButtons[button];
 
-        public static void SetKey(KeyCode key, bool down)
+        public static void SetKey(string name, bool down)
         {
-            if (down) keys.Add(key);
-            else keys.Remove(key);
+            if (down) keys.Add(name);
+            else keys.Remove(name);
         }
 
         public static void SetMouseButton(int button, bool down) => mouseButtons[button] = down;
@@ -197,17 +199,9 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Keys by the names InControl gives them.</summary>
     public enum KeyCode
     {
-        None,
-        LeftShift, LeftAlt, LeftCommand, LeftControl, RightShift, RightAlt, RightCommand, RightControl,
-        Escape, F1, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        Key0, Key1, Key2, Key3, Key4, Key5, Key6, Key7, Key8, Key9,
-        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Backquote, Minus, Equals, Backspace, Tab, LeftBracket, RightBracket, Backslash, Semicolon, Quote,
-        Return, Comma, Period, Slash, Space, Insert, Delete, Home, End, PageUp, PageDown,
-        LeftArrow, RightArrow, UpArrow, DownArrow,
+        None, Escape
     }
 
     public static class Random
