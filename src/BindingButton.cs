@@ -36,14 +36,6 @@ namespace polymorphic
             GameManager.Main.Settings.OnInputBindingsChanged += ShowBinding;
         }
 
-        private void OnDestroy()
-        {
-            if (GameManager.Main != null)
-            {
-                GameManager.Main.Settings.OnInputBindingsChanged -= ShowBinding;
-            }
-        }
-
         /// <summary>
         /// The set's listen options take this row's device classes and the binding it replaces.
         /// </summary>

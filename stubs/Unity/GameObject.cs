@@ -16,15 +16,15 @@ namespace UnityEngine
         public string tag = "Untagged";
         public Transform transform { get; private set; }
 
-        public GameObject(string name, params Type[] components)
+        public GameObject(string name, params Type[] componentTypes)
         {
             this.name = name;
-            transform = components.Contains(typeof(RectTransform)) ? new RectTransform() : new Transform();
+            transform = componentTypes.Contains(typeof(RectTransform)) ? new RectTransform() : new Transform();
             transform.gameObject = this;
             this.components.Add(transform);
             sceneData = SceneManager.NewObjectScene();
             sceneData?.roots.Add(this);
-            foreach (var type in components.Where(t => !typeof(Transform).IsAssignableFrom(t)))
+            foreach (var type in componentTypes.Where(t => !typeof(Transform).IsAssignableFrom(t)))
                 AddComponent(type);
         }
 
