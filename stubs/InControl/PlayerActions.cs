@@ -84,12 +84,13 @@ namespace InControl
             if (bindings.Remove(binding)) OnBindingsChanged?.Invoke();
         }
 
-        /// <summary>The source that went down this frame, if any.</summary>
-        internal BindingSource Update()
+        /// <summary>The source that went down this frame, if any, and the style of its device.</summary>
+        internal BindingSource Update(out InputDeviceStyle style)
         {
             BindingSource pressedBy = null;
+            style = InputDeviceStyle.Unknown;
             foreach (var b in bindings)
-                if (b.IsPressed(out _))
+                if (b.IsPressed(out style))
                 {
                     pressedBy = b;
                     break;
@@ -171,9 +172,8 @@ namespace InControl
             if (listening != null) Listen(listening);
             foreach (var action in actions)
             {
-                var source = action.Update();
+                var source = action.Update(out var style);
                 if (source == null) continue;
-                source.IsPressed(out var style);
                 if (source.BindingSourceType == LastInputType && style == lastDeviceStyle) continue;
                 bool typeChanged = source.BindingSourceType != LastInputType;
                 LastInputType = source.BindingSourceType;
