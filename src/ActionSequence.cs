@@ -110,6 +110,7 @@ namespace polymorphic {
 					case ActionCondition.Raised: if (eventCount == 0) result = false; break;
 					case ActionCondition.NotRaised: if (eventCount > 0) result = false; break;
 					case ActionCondition.IsEqual: if (eventCount != step.count) result = false; break;
+					case ActionCondition.IsNotEqual: if (eventCount == step.count) result = false; break;
 					case ActionCondition.LessThan: if (eventCount >= step.count) result = false; break;
 					case ActionCondition.MoreThan: if (eventCount <= step.count) result = false; break;
 					default: break;
@@ -158,8 +159,10 @@ namespace polymorphic {
 			timesHasPlayed++;
 
 			if (CanLoop()) {
-				// The next run starts as a new coroutine and the reference is replaced first, so
-				// Stop always targets the live run.
+				// The next run starts a frame later as a new coroutine, so a run with no delays can't
+				// restart itself within the frame; the reference is replaced first, so Stop always
+				// targets the live run.
+				yield return null;
 				actionSequenceCoroutine = Sequence();
 				StartCoroutine(actionSequenceCoroutine);
 			} else {

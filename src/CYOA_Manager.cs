@@ -112,6 +112,9 @@ namespace polymorphic
         {
             Debug.Log($"Following ID {target}");
 
+            // A click during a transition is dropped whole, so its chosen event isn't raised again.
+            if (isTransitioning) { return; }
+
             // A choice whose text is exactly "Exit" quits instead of following a link, so no link,
             // condition or chosen event is handled for it.
             if (currentData.choices[target].text == "Exit")
@@ -230,7 +233,7 @@ namespace polymorphic
             // Fade in the body of text line by line
             var newBody = currentData.body;
 
-            // Lines are numbered from 1 by their "<lineN" tag; each tag is later rewritten into a
+            // Lines are numbered from 1 by their "<lineN>" tag; each tag is later rewritten into a
             // TMP alpha tag, so the body must use consecutive numbers 1..N.
             int lineCount = newBody.Split("<line", System.StringSplitOptions.None).Length - 1;
             progress = 0f;
@@ -254,8 +257,8 @@ namespace polymorphic
                         if (i < currentLine)
                         {
                             // Replace text to full fade
-                            segmentString = segmentString.Replace($"<line{i}",
-                            $"<alpha=#ff");
+                            segmentString = segmentString.Replace($"<line{i}>",
+                            $"<alpha=#ff>");
                         }
                         else if (i == currentLine)
                         {
@@ -264,14 +267,14 @@ namespace polymorphic
                             string progressText = ConvertToHex(Mathf.CeilToInt(Mathf.Lerp(0, 255, progress)));
 
                             // Replace text to changing fade
-                            segmentString = segmentString.Replace($"<line{i}",
-                            $"<alpha=#" + $"{progressText}");
+                            segmentString = segmentString.Replace($"<line{i}>",
+                            $"<alpha=#" + $"{progressText}>");
                         }
                         else
                         {
                             // Replace text to hidden
-                            segmentString = segmentString.Replace($"<line{i}",
-                            $"<alpha=#00");
+                            segmentString = segmentString.Replace($"<line{i}>",
+                            $"<alpha=#00>");
                         }
                     }
 

@@ -75,12 +75,7 @@ namespace polymorphic
 
             }
 
-        }
-
-        void Start()
-        {
-            // Save hooks are added in Start but removed in OnDisable, so disabling then
-            // re-enabling leaves them unsubscribed.
+            // Save hooks are added on every enable, as OnDisable removes them.
             if (saveable)
             {
                 GameManager.Main.Saver.OnSaveGame += Save;
@@ -152,9 +147,6 @@ namespace polymorphic
             {
                 if (CanExecute(listenList[g], source, options))
                 {
-                    // Stored so a receiver can call RemoveThisEventFromListener for the event that
-                    // triggered it.
-                    lastEvent = g;
                     StartCoroutine(Execute(listenList[g], g, source, options));
                 }
                 else
@@ -189,6 +181,9 @@ namespace polymorphic
                    Log.Source.Logic);
             }
 
+            // Stored so a receiver can call RemoveThisEventFromListener for the event that
+            // triggered it, also when another event was raised during the delay.
+            lastEvent = g;
             // Receiver runs after the delay; if the object is disabled during the wait, the
             // coroutine stops and it never runs.
             target.receiver.Invoke(g, source, options);
@@ -216,10 +211,10 @@ namespace polymorphic
                 case EventFilterState.None:
                     break;
                 case EventFilterState.IsFrom:
-                    // IsFrom with a null source throws when logging source.name.
+                    // An event raised without a source is rejected like any other source not listed.
                     if (!entry.filterSources.Contains(source))
                     {
-                        Log.Warning(this, $"Does not contain {source.name}");
+                        Log.Warning(this, $"Does not contain {(source ? source.name : "no source")}");
                         return false;
                     }
                     break;
@@ -236,14 +231,14 @@ namespace polymorphic
             // Check condition
             if (entry.condition != ActionCondition.None)
             {
-                // The count is read before the null check, and a missing condition event is only
-                // logged; the switch still runs on that count.
-                var count = GameManager.Main.EventTracker.GetEventCount(entry.conditionEvent);
-
+                // Without a condition event the count can't be read, so the entry doesn't run.
                 if (!entry.conditionEvent)
                 {
                     Log.Error(this, "No condition event defined, cannot evaluate");
+                    return false;
                 }
+
+                var count = GameManager.Main.EventTracker.GetEventCount(entry.conditionEvent);
 
                 switch (entry.condition)
                 {
@@ -279,14 +274,16 @@ namespace polymorphic
 
         #region Public
         /// <summary>
-        /// Adds an empty entry: its state is the enum's default, and it is not added to entries, so
-        /// OnDisable won't unregister it.
+        /// Adds an empty entry for the event: its state is the enum's default. It joins entries, so
+        /// OnDisable unregisters it and OnEnable registers it again.
         /// </summary>
         public void AddEventToListener(GameEvent g)
         {
             if (!listenList.ContainsKey(g))
             {
-                listenList.Add(g, new EventListenerEntry());
+                var entry = new EventListenerEntry { listenEvent = g };
+                entries.Add(entry);
+                listenList.Add(g, entry);
 
                 g.RegisterListener(this);
             }

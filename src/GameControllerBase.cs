@@ -34,8 +34,8 @@ namespace polymorphic
             SetCanControl(true);
 
             SetPlayerInput();
-            // Subscribed to the instance fetched here; when bindings change and SetPlayerInput
-            // replaces playerInput, this handler stays on the old one.
+            // Subscribed to the instance fetched here; a SetPlayerInput that replaces playerInput
+            // later moves the handler to the new one.
             playerInput.OnLastInputTypeChanged += ChangeControlType;
 
             ControllerStart();

@@ -83,7 +83,7 @@ namespace polymorphic
         [SerializeField] InfoText infoText;
 
         /// <summary>
-        /// Singleton setup. A second instance destroys only this component, but it still runs the
+        /// Singleton setup. A second instance destroys only this component and skips the
         /// initialisation and subscriptions below.
         /// </summary>
         private void Awake()
@@ -91,6 +91,7 @@ namespace polymorphic
             if(Main != null && Main != this)
             {
                 Destroy(this);
+                return;
             }
             else
             {
@@ -254,9 +255,9 @@ namespace polymorphic
 
         public void SetLocalPlayerID(int i)
         {
-            // Values from 0 to 4 are kept and 5 or more become 0. Negative values pass through and
-            // read as "None" in LocalPlayerSymbol.
-            localPlayerID = i < 5 ? i : 0;
+            // Values below the number of player symbols (4) are kept and larger ones become 0.
+            // Negative values pass through and read as "None" in LocalPlayerSymbol.
+            localPlayerID = i < playerSymbols.Count ? i : 0;
             OnGameConfigurationChanged?.Invoke();
             if(playerIDSetEvent != null)
             {

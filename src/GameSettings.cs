@@ -287,6 +287,10 @@ namespace polymorphic
 
         public void Load()
         {
+            // The stored screen mode is read first, so the resolution below is applied with it.
+            // Without a stored value, index 1 is used, which is Borderless Window.
+            currentScreenModeIndex = PlayerPrefs.HasKey("FullscreenIndex") ? PlayerPrefs.GetInt("FullscreenIndex") : 1;
+
             // The resolution is restored by its label rather than by index, because the list order
             // depends on the modes the display reports. SetResolution(0) reapplies the chosen
             // index without stepping.
@@ -304,8 +308,6 @@ namespace polymorphic
                 SetResolution(0, false);
             }
 
-            // Without a stored value, index 1 is used, which is Borderless Window.
-            currentScreenModeIndex = PlayerPrefs.HasKey("FullscreenIndex") ? PlayerPrefs.GetInt("FullscreenIndex") : 1;
             if(Screen.fullScreenMode != screenModeOptions[currentScreenModeIndex].mode)
             {
                 SetScreenMode(0, false);
@@ -531,6 +533,8 @@ namespace polymorphic
         public void SetActionBinding(PlayerAction target)
         {
             target.ListenForBinding();
+            // A listen that ended without a change leaves its handler behind; it is removed first.
+            if (lastBoundAction != null) lastBoundAction.OnBindingsChanged -= SendUpdatedBindings;
             target.OnBindingsChanged += SendUpdatedBindings;
             lastBoundAction = target;
 
@@ -541,6 +545,7 @@ namespace polymorphic
         {
             playerInput.Reset();
             OnInputBindingsChanged?.Invoke();
+            Save();
         }
 
         private void SendUpdatedBindings()

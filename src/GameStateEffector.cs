@@ -12,10 +12,9 @@ namespace polymorphic
         [SerializeField]
         UnityEvent enterActions, exitActions;
 
-        private void Start()
+        private void OnEnable()
         {
-            // Subscribes in Start but unsubscribes in OnDisable, so re-enabling leaves it
-            // unsubscribed.
+            // Subscribes on every enable, as OnDisable unsubscribes.
             GameManager.Main.OnGameStateChanged += Execute;
         }
 

@@ -209,8 +209,8 @@ namespace polymorphic
             PageIndex = newPage;
             pages[PageIndex].parent.SetActive(true);
 
-            // Selects the first element that can be selected; if none can, ElementIndex keeps its
-            // old value.
+            // Selects the first element that can be selected; if none can, none is selected.
+            ElementIndex = -1;
             for(int i = 0; i < pages[PageIndex].elements.Length; i++)
                 if(pages[PageIndex].elements[i].CanBeSelected)
                 {

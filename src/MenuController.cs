@@ -151,7 +151,14 @@ namespace polymorphic
         #region Input Methods -------------------------------------
         public override void SetPlayerInput()
         {
+            // A new set replaces the old one, so the control type handler moves to it.
+            var previous = playerInput;
             playerInput = PlayerInput.MenuBindings();
+            if (previous != null)
+            {
+                previous.OnLastInputTypeChanged -= ChangeControlType;
+                playerInput.OnLastInputTypeChanged += ChangeControlType;
+            }
         }
 
         protected override void ChangeControlType(BindingSourceType controlType)

@@ -5,9 +5,9 @@ namespace polymorphic
     public class StartEventSender : EventSender
     {
         /// <summary>
-        /// Sends in Awake, before other objects' OnEnable may have registered listeners.
+        /// Sends in Start, once every object of the scene has registered its listeners in OnEnable.
         /// </summary>
-        private void Awake()
+        private void Start()
         {
             SendEvent();
         }

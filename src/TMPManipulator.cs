@@ -24,7 +24,7 @@ namespace polymorphic
             // textInfo is filled by TMP's mesh generation, so these counts reflect the last
             // layout.
             Debug.Log($"Word count is {tmp.textInfo.wordCount}");
-            Debug.Log($"Line count {tmp.textInfo.lineInfo.Length}");
+            Debug.Log($"Line count {tmp.textInfo.lineCount}");
         }
 
         [ContextMenu("Fade")]
@@ -42,11 +42,12 @@ namespace polymorphic
             while (progress < 1)
             {
                 progress += rate * Time.deltaTime;
-                foreach (var item in tmp.textInfo.wordInfo)
+                // Only the first wordCount entries are words; the array keeps spare entries past them.
+                for (int i = 0; i < tmp.textInfo.wordCount; i++)
                 {
                     // Every word points at the same text component, so this sets the whole text's
                     // alpha each time.
-                    item.textComponent.alpha = progress;
+                    tmp.textInfo.wordInfo[i].textComponent.alpha = progress;
                 }
 
                 yield return null;

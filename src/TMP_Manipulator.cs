@@ -68,8 +68,8 @@ namespace polymorphic
                         if (i < currentLine)
                         {
                             // Replace text to full fade
-                            segmentString = segmentString.Replace($"<line{i}",
-                            $"<alpha=#ff");
+                            segmentString = segmentString.Replace($"<line{i}>",
+                            $"<alpha=#ff>");
                         }
                         else if (i == currentLine)
                         {
@@ -78,14 +78,14 @@ namespace polymorphic
                             var progressText = ConvertToHex(Mathf.CeilToInt(Mathf.Lerp(0, 255, progress)));
 
                             // Replace text to changing fade
-                            segmentString = segmentString.Replace($"<line{i}",
-                            $"<alpha=#" + $"{progressText}");
+                            segmentString = segmentString.Replace($"<line{i}>",
+                            $"<alpha=#" + $"{progressText}>");
                         }
                         else
                         {
                             // Replace text to hidden
-                            segmentString = segmentString.Replace($"<line{i}",
-                            $"<alpha=#00");
+                            segmentString = segmentString.Replace($"<line{i}>",
+                            $"<alpha=#00>");
                         }
                     }
 

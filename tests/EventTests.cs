@@ -124,6 +124,7 @@ namespace Tests
             Assert.Equal("Active,IsNotFrom,Raised,IsEqual", RaiseAll(other));
             counted.Raise(null);
             Assert.Equal("Active,IsNotFrom,Raised,IsNotEqual,MoreThan", RaiseAll(other));
+            Assert.Equal("Active,IsNotFrom,Raised,IsNotEqual,MoreThan", RaiseAll(null));
         }
 
         [Fact]
@@ -181,7 +182,7 @@ namespace Tests
         }
 
         [Fact]
-        public void SendersRaiseTheirListsAndTheStartSenderInAwake()
+        public void SendersRaiseTheirListsAndTheStartSenderOnceTheSceneListens()
         {
             Game.Boot("Core");
             var sent = new[] { Asset<GameEvent>("Sent1"), Asset<GameEvent>("Sent2") };
@@ -191,7 +192,12 @@ namespace Tests
             {
                 sender = Add<EventSender>(Obj("Sender"), ("gameEvents", sent.ToList()));
                 Add<StartEventSender>(Obj("Starter"), ("gameEvents", new List<GameEvent> { atStart }));
+                var go = Obj("Listener");
+                recorder = go.AddComponent<Recorder>();
+                Add<EventListener>(go, ("entries", new List<EventListenerEntry> { Entry(atStart, "started") }));
             });
+            Engine.Step(Host.FrameTime);
+            Assert.Equal("started", Marks());
             Assert.Equal(1, Game.Count(atStart));
 
             sender.SendEvent();
@@ -235,7 +241,8 @@ namespace Tests
         public void ASequencePlaysItsStepsInOrderAfterTheirDelaysSkippingFailedConditions()
         {
             Game.Boot("Core");
-            Sequence(false, 0, Step("a", 0), Step("b", 1, ActionCondition.Raised), Step("c", 0.5f), Step("d", 0.5f, ActionCondition.NotRaised));
+            Sequence(false, 0, Step("a", 0), Step("b", 1, ActionCondition.Raised), Step("c", 0.5f), Step("d", 0.5f, ActionCondition.NotRaised),
+                Step("e", 0, ActionCondition.IsNotEqual));
             Engine.Step(Host.FrameTime);
             Assert.Equal("a", Marks());
             Engine.Run(0.45f);
@@ -262,6 +269,12 @@ namespace Tests
             sequence.ToggleSequence();
             Engine.Run(0.6f);
             Assert.Equal(5, recorder.marks.Count);
+
+            // Forever with no delays: one run a frame.
+            Game.Boot("Core");
+            Sequence(true, 0, Step("z", 0));
+            for (int i = 0; i < 3; i++) Engine.Step(Host.FrameTime);
+            Assert.Equal("z,z,z", Marks());
         }
     }
 }

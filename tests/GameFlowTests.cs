@@ -35,6 +35,9 @@ namespace Tests
         public void LoadingLocksTheCursorThenPlayFadesTheHudInAndSwitchesToTheGameMix()
         {
             var host = Game.MainMenu();
+            var effector = Game.Find<GameStateEffector>();
+            effector.enabled = false;
+            effector.enabled = true;
             foreach (var action in new[] { "Return", "DownArrow", "Return", "Return" }) host.Do(action);
             Assert.Equal(GameState.Loading, GameManager.Main.GameState);
             Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
@@ -88,7 +91,7 @@ namespace Tests
             Assert.Equal(-1, game.LocalPlayerID);
             game.SetPlayerCount(5);
             Assert.Equal(4, game.PlayerCount);
-            game.SetLocalPlayerID(7);
+            game.SetLocalPlayerID(4);
             Assert.Equal("hex", game.LocalPlayerSymbol);
             game.SetLocalPlayerID(1);
             Assert.Equal((line + "sqr/4").ToUpper(), info.text);

@@ -123,6 +123,7 @@ namespace Tests
             Assert.Equal("Ultra", Settings.QualityLabel);
             Settings.SetScreenMode(-1);
             Settings.SetScreenMode(-1);
+            Engine.Step(Host.FrameTime);
             Assert.Equal(FullScreenMode.Windowed, Screen.fullScreenMode);
             Settings.SetVolume(1.5f);
             Settings.SetSensitivity(-1f);
@@ -131,15 +132,23 @@ namespace Tests
         }
 
         [Fact]
-        public void AStoredResolutionIsFoundByItsLabel()
+        public void AStoredResolutionIsFoundByItsLabelAndAppliedInTheStoredScreenMode()
         {
             Game.NewPrefs();
             PlayerPrefs.SetString("ResolutionLabel", "1280x720");
             PlayerPrefs.SetInt("ResolutionIndex", 3);
             Host.Start("Core");
+            Engine.Step(Host.FrameTime);
 
             Assert.Equal("1280x720", Settings.ResolutionLabel);
             Assert.Equal(1280, Screen.currentResolution.width);
+
+            // The window keeps its mode into the next run, as the stored mode does.
+            Settings.SetScreenMode(-1);
+            Engine.Step(Host.FrameTime);
+            Game.Restart("Core");
+            Engine.Step(Host.FrameTime);
+            Assert.Equal(FullScreenMode.Windowed, Screen.fullScreenMode);
         }
 
         [Fact]
@@ -185,6 +194,9 @@ namespace Tests
         {
             var host = SettingsPage("E");
             Walk(host, "Return", "K:> K", "Q", "UpArrow", "UpArrow:> Reset binds", "Return", "E:> W");
+            Assert.Equal(new KeyBindingSource(Key.W), Settings.Input.MoveForward.Bindings[0]);
+
+            Game.Restart().Do("wait 8");
             Assert.Equal(new KeyBindingSource(Key.W), Settings.Input.MoveForward.Bindings[0]);
         }
 

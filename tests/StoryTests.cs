@@ -41,6 +41,12 @@ namespace Tests
             Assert.Contains("Look out of the window", host.Screen());
             Assert.Equal(1, Choice(2));
             Assert.Equal(0, Choice(3));
+
+            // Line 1's tag is not taken for the start of line 10's.
+            var ten = Asset<CYOA_Data>("Ten", ("body", string.Concat(Enumerable.Range(1, 10).Select(i => $"<line{i}>L{i}\n"))));
+            Game.Find<CYOA_Manager>().FollowLink(ten);
+            host.Do("wait 3");
+            Assert.Matches("(?s)^<alpha=#[0-9A-F]{2}>L1\n.*\n<alpha=#00>L10\n$", Body);
         }
 
         [Fact]

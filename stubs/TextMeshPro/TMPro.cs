@@ -1,5 +1,6 @@
 // Stand-in for TextMeshPro (namespace TMPro): a text component whose textInfo (words and lines)
-// is computed from its text with the rich-text tags left out.
+// is computed from its text with the rich-text tags left out. Like TextMeshPro's, the info arrays
+// are buffers longer than the counts; the spare entries are empty.
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -31,6 +32,7 @@ namespace TMPro
     public class TMP_TextInfo
     {
         public int wordCount;
+        public int lineCount;
         public TMP_LineInfo[] lineInfo;
         public TMP_WordInfo[] wordInfo;
     }
@@ -64,11 +66,14 @@ namespace TMPro
             {
                 var lines = Regex.Replace(content, "<[^>]*>", "").Split('\n')
                     .Select(l => l.Split(' ', System.StringSplitOptions.RemoveEmptyEntries).Length).ToArray();
+                var words = new TMP_WordInfo[lines.Sum() + 8];
+                for (int i = 0; i < lines.Sum(); i++) words[i].textComponent = this;
                 return new TMP_TextInfo
                 {
                     wordCount = lines.Sum(),
-                    lineInfo = new TMP_LineInfo[lines.Length],
-                    wordInfo = Enumerable.Repeat(new TMP_WordInfo { textComponent = this }, lines.Sum()).ToArray(),
+                    lineCount = lines.Length,
+                    lineInfo = new TMP_LineInfo[lines.Length + 8],
+                    wordInfo = words,
                 };
             }
         }

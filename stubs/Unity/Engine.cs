@@ -54,6 +54,7 @@ namespace UnityEngine
             coroutines.RemoveAll(c => c.done);
             foreach (var mb in behaviours.ToList())
                 if (mb.started && mb.isActiveAndEnabled) Send(mb, "LateUpdate");
+            Screen.EndOfFrame();
             FlushDestroyed();
         }
 

@@ -128,7 +128,16 @@ namespace UnityEngine
 
         public static Resolution[] resolutions => modes.ToArray();
         public static Resolution currentResolution { get; private set; } = modes[2];
-        public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
+        static FullScreenMode mode = FullScreenMode.FullScreenWindow;
+        static Resolution? pendingResolution;
+        static FullScreenMode? pendingMode;
+
+        /// <summary>As in Unity, a switch of mode or resolution happens when the frame is finished.</summary>
+        public static FullScreenMode fullScreenMode
+        {
+            get => mode;
+            set => pendingMode = value;
+        }
 
         public static bool fullScreen
         {
@@ -141,14 +150,35 @@ namespace UnityEngine
 
         public static void SetResolution(int width, int height, FullScreenMode mode)
         {
-            currentResolution = new Resolution { width = width, height = height, refreshRate = currentResolution.refreshRate };
-            fullScreenMode = mode;
+            pendingResolution = new Resolution { width = width, height = height, refreshRate = currentResolution.refreshRate };
+            pendingMode = mode;
+        }
+
+        /// <summary>Applies the switches asked for this frame; like Unity, the player keeps the window's
+        /// size and mode in PlayerPrefs, so the next run starts with them.</summary>
+        internal static void EndOfFrame()
+        {
+            if (pendingResolution == null && pendingMode == null) return;
+            currentResolution = pendingResolution ?? currentResolution;
+            mode = pendingMode ?? mode;
+            pendingResolution = null;
+            pendingMode = null;
+            PlayerPrefs.SetInt("Screenmanager Resolution Width", currentResolution.width);
+            PlayerPrefs.SetInt("Screenmanager Resolution Height", currentResolution.height);
+            PlayerPrefs.SetInt("Screenmanager Fullscreen mode", (int)mode);
         }
 
         internal static void Reset()
         {
-            currentResolution = modes[2];
-            fullScreenMode = FullScreenMode.FullScreenWindow;
+            currentResolution = new Resolution
+            {
+                width = PlayerPrefs.GetInt("Screenmanager Resolution Width", modes[2].width),
+                height = PlayerPrefs.GetInt("Screenmanager Resolution Height", modes[2].height),
+                refreshRate = modes[2].refreshRate,
+            };
+            mode = (FullScreenMode)PlayerPrefs.GetInt("Screenmanager Fullscreen mode", (int)FullScreenMode.FullScreenWindow);
+            pendingResolution = null;
+            pendingMode = null;
         }
     }
 
