@@ -19,7 +19,8 @@ namespace polymorphic
             GameManager.Main.Level.OnLoadGame += Load;
         }
 
-        private void OnDisable()
+        // Released at destroy: Initialize runs once, so a disable must not drop the hooks.
+        private void OnDestroy()
         {
             GameManager.Main.Level.OnLoadFromMenuStart -= ResetList;
             GameManager.Main.Saver.OnSaveGame -= Save;

@@ -44,7 +44,8 @@ namespace polymorphic
             }
         }
 
-        private void OnDisable()
+        // Released at destroy: Start subscribes once, so a disable must not drop the hook.
+        private void OnDestroy()
         {
             GameManager.Main.OnGameConfigurationChanged -= UpdateGameText;
         }
