@@ -43,11 +43,12 @@ namespace polymorphic
             {
                 progress += rate * Time.deltaTime;
                 // Only the first wordCount entries are words; the array keeps spare entries past them.
-                for (int i = 0; i < tmp.textInfo.wordCount; i++)
+                var textInfo = tmp.textInfo;
+                for (int i = 0; i < textInfo.wordCount; i++)
                 {
                     // Every word points at the same text component, so this sets the whole text's
                     // alpha each time.
-                    tmp.textInfo.wordInfo[i].textComponent.alpha = progress;
+                    textInfo.wordInfo[i].textComponent.alpha = progress;
                 }
 
                 yield return null;

@@ -66,11 +66,12 @@ namespace TMPro
             {
                 var lines = Regex.Replace(content, "<[^>]*>", "").Split('\n')
                     .Select(l => l.Split(' ', System.StringSplitOptions.RemoveEmptyEntries).Length).ToArray();
-                var words = new TMP_WordInfo[lines.Sum() + 8];
-                for (int i = 0; i < lines.Sum(); i++) words[i].textComponent = this;
+                int wordCount = lines.Sum();
+                var words = new TMP_WordInfo[wordCount + 8];
+                for (int i = 0; i < wordCount; i++) words[i].textComponent = this;
                 return new TMP_TextInfo
                 {
-                    wordCount = lines.Sum(),
+                    wordCount = wordCount,
                     lineCount = lines.Length,
                     lineInfo = new TMP_LineInfo[lines.Length + 8],
                     wordInfo = words,
