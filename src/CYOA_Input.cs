@@ -35,7 +35,7 @@ namespace polymorphic
                 timeQuitHasBeenHeld += Time.deltaTime;
                 if (timeQuitHasBeenHeld >= quitHoldTime && !isQuitting)
                 {
-                    Log.Info(this, $"Quitting game", Log.Source.Generic, Log.Color.White);
+                    Log.Info(this, "Quitting game", Log.Source.Generic, Log.Color.White);
                     // isQuitting makes Application.Quit get called only once even though the key
                     // stays held across frames.
                     isQuitting = true;

@@ -258,7 +258,7 @@ namespace polymorphic
                         {
                             // Replace text to full fade
                             segmentString = segmentString.Replace($"<line{i}>",
-                            $"<alpha=#ff>");
+                            "<alpha=#ff>");
                         }
                         else if (i == currentLine)
                         {
@@ -268,13 +268,13 @@ namespace polymorphic
 
                             // Replace text to changing fade
                             segmentString = segmentString.Replace($"<line{i}>",
-                            $"<alpha=#" + $"{progressText}>");
+                            $"<alpha=#{progressText}>");
                         }
                         else
                         {
                             // Replace text to hidden
                             segmentString = segmentString.Replace($"<line{i}>",
-                            $"<alpha=#00>");
+                            "<alpha=#00>");
                         }
                     }
 

@@ -58,7 +58,7 @@ namespace polymorphic
         private void OnEnable()
         {
             // Duplicates are only reported; registration still goes ahead below.
-            if (!ValidateList()) { Log.Warning(this, $"Event list contains duplicate events"); }
+            if (!ValidateList()) { Log.Warning(this, "Event list contains duplicate events"); }
 
             foreach (var item in entries)
             {
@@ -70,7 +70,7 @@ namespace polymorphic
                 }
                 else
                 {
-                    Log.Warning(this, $"Event list contains null events");
+                    Log.Warning(this, "Event list contains null events");
                 }
 
             }
