@@ -22,12 +22,12 @@ namespace polymorphic
         /// <summary>
         /// A null label or sprite ID falls back to the alias.
         /// </summary>
-        public BindingIconData(TMP_SpriteAsset s, string a, string l, string _id)
+        public BindingIconData(TMP_SpriteAsset _sprites, string _alias, string _label, string _spriteID)
         {
-            sprites = s;
-            incontrolAlias = a;
-            label = l ?? a;
-            spriteID = _id ?? a;
+            sprites = _sprites;
+            incontrolAlias = _alias;
+            label = _label ?? _alias;
+            spriteID = _spriteID ?? _alias;
         }
     }
 }

@@ -41,15 +41,15 @@ namespace polymorphic
         {
             var eventsChecked = new List<GameEvent>();
 
-            foreach (var _event in entries)
+            foreach (var entry in entries)
             {
                 // Check if duplicate event exists
-                if (eventsChecked.Contains(_event.listenEvent))
+                if (eventsChecked.Contains(entry.listenEvent))
                 {
                     return false;
                 }
 
-                eventsChecked.Add(_event.listenEvent);
+                eventsChecked.Add(entry.listenEvent);
             }
 
             return true;

@@ -49,12 +49,12 @@ namespace polymorphic
         public string target;
 
         /// <summary>
-        /// s becomes target; PuzzleEvent.Raise(sender) passes null for it.
+        /// PuzzleEvent.Raise(sender) passes null for target.
         /// </summary>
-        public PuzzleEventOptions(UnityEngine.Object _sender, string s)
+        public PuzzleEventOptions(UnityEngine.Object _sender, string _target)
         {
             sender = _sender;
-            target = s;
+            target = _target;
         }
     }
 

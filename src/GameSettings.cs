@@ -18,10 +18,10 @@ namespace polymorphic
             public string alias;
             public Resolution properties;
 
-            public ResolutionOption(string a, Resolution p)
+            public ResolutionOption(string _alias, Resolution _properties)
             {
-                this.alias = a;
-                this.properties = p;
+                this.alias = _alias;
+                this.properties = _properties;
             }
         }
         [Serializable]
@@ -30,10 +30,10 @@ namespace polymorphic
             public string alias;
             public FullScreenMode mode;
 
-            public ScreenModeOption(string a, FullScreenMode f)
+            public ScreenModeOption(string _alias, FullScreenMode _mode)
             {
-                alias = a;
-                mode = f;
+                alias = _alias;
+                mode = _mode;
             }
         }
 

@@ -195,7 +195,7 @@ namespace polymorphic
         #endregion
 
         #region LOAD
-        public void StartLoadFromEvent(GameEvent g, ObjectDataSO e, EventOptions options)
+        public void StartLoadFromEvent(GameEvent g, ObjectDataSO source, EventOptions options)
         {
             // Needs an exact type match, so a subclass of LevelLoadOptions is rejected; a null
             // options throws before the error log.

@@ -16,10 +16,10 @@ namespace polymorphic
             Raise(sender, null);
         }
 
-        public void Raise(Object sender, string s)
+        public void Raise(Object sender, string _target)
         {
             puzzleOptions.sender = (sender == null) ? this : sender;
-            puzzleOptions.target = s;
+            puzzleOptions.target = _target;
             Execute(puzzleOptions);
         }
 
