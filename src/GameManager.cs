@@ -117,9 +117,9 @@ namespace polymorphic
                 gameState = GameState.Menu;
                 previousGameState = GameState.Console;
                 IsEditorDirectLoad = false;
-                playerCount = 4;
-                localPlayerID = -1;
-                currentLevelID = 0;
+                playerCount = defaultPlayerCount;
+                localPlayerID = defaultLocalPlayerID;
+                currentLevelID = defaultCurrentLevelID;
                 SetAudioMix(0);
             }
             else

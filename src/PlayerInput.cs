@@ -150,15 +150,6 @@ namespace polymorphic
         public static PlayerInput DefaultBindings()
         {
             var binds = new PlayerInput();
-            //Keys prohibited by Polymod
-            var prohibitedKeys = new Key[5] {
-                Key.Escape, Key.F9, Key.F10, Key.F11, Key.F12
-            };
-            var prohibitedGamepadButtons = new InputControlType[6] {
-                InputControlType.Command, InputControlType.System,
-                InputControlType.RightCommand, InputControlType.Options, 
-                InputControlType.LeftCommand, InputControlType.Create
-            };
             #region Movement
             //Keyboard defaults
             binds.MoveForward.AddDefaultBinding(Key.W);
@@ -217,7 +208,7 @@ namespace polymorphic
             // stops listening, so the player must start the rebind again.
             binds.ListenOptions.OnBindingFound = (action, binding) =>
             {
-                foreach (var key in prohibitedKeys)
+                foreach (var key in binds.prohibitedKeys)
                 {
                     // Comparison is by binding source equality, so the freshly built source
                     // matches any existing binding for the same key.
@@ -229,7 +220,7 @@ namespace polymorphic
                         return false;
                     }
                 }
-                foreach (var button in prohibitedGamepadButtons)
+                foreach (var button in binds.prohibitedGamepadButtons)
                 {
                     if (binding == new DeviceBindingSource(button))
                     {
