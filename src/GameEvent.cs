@@ -77,7 +77,6 @@ namespace polymorphic
 
         protected virtual void LogMessage(EventOptions _options)
         {
-            var message = this.GetType().ToString().Replace("polymorphic.", "");
             // Assumes a non-null sender; InteractionEvent overrides this to log nothing.
             Log.Info(this, $"Raised by {_options.sender.name}", Log.Source.Event);
         }

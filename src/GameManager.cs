@@ -465,7 +465,7 @@ namespace polymorphic
         public void SetDevMode(int i)
         {
             // Any nonzero value turns dev mode on.
-            devMode = i == 0 ? false : true;
+            devMode = i != 0;
         }
         #endregion
     }

@@ -231,7 +231,6 @@ namespace polymorphic
                 ResolutionOption res = resolutions[i];
                 if(res.properties.width == Screen.currentResolution.width)
                 {
-                    res = resolutions[i];
                     if(res.properties.height == Screen.currentResolution.height)
                     {
                         currentResolutionIndex = i;

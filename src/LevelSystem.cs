@@ -130,9 +130,7 @@ namespace polymorphic
 
         bool CanLoadScenes()
         {
-            bool value = true;
-
-            return value;
+            return true;
         }
 
         /// <summary>

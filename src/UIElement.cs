@@ -130,8 +130,7 @@ namespace polymorphic
             // parentMenu.Controller must be a MenuController. Hover is ignored in gamepad mode and
             // during fades.
             var menu = (MenuController)parentMenu.Controller;
-            bool isFading = menu.IsFading;
-            if (parentMenu.Controller.IsUsingGamepad || isFading) return;
+            if (parentMenu.Controller.IsUsingGamepad || menu.IsFading) return;
             parentMenu.SetElementSelected(this);
         }
 
@@ -229,14 +228,14 @@ namespace polymorphic
                     {
                         if (audioSource && incrementClips)
                         {
-                            incrementClips?.Play(audioSource, false, ClipType.A);
+                            incrementClips.Play(audioSource, false, ClipType.A);
                         }
                     }
                     else
                     {
                         if (audioSource && incrementClips)
                         {
-                            incrementClips?.Play(audioSource, false, ClipType.B);
+                            incrementClips.Play(audioSource, false, ClipType.B);
                         }
                     }
                     break;
