@@ -120,16 +120,16 @@ namespace polymorphic
         {
             get
             {
-                float i;
+                float lookSens;
                 if (playerInput.LastInputType == BindingSourceType.DeviceBindingSource)
                 {
-                    i = Mathf.Lerp(gamepadSensRange.x, gamepadSensRange.y, sensitivity);
+                    lookSens = Mathf.Lerp(gamepadSensRange.x, gamepadSensRange.y, sensitivity);
                 }
                 else
                 {
-                    i = Mathf.Lerp(mouseSensRange.x, mouseSensRange.y, sensitivity);
+                    lookSens = Mathf.Lerp(mouseSensRange.x, mouseSensRange.y, sensitivity);
                 }
-                return i;
+                return lookSens;
             }
         }
 
